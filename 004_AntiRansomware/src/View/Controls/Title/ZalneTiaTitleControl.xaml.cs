@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+using AbCommons;
+using AbLog;
+using AntiRansomware.ViewModel;
+using AbCommons.Helper;
+
+namespace AntiRansomware.View.Controls.Title
+{
+    public partial class ZalneTiaTitleControl : UserControl
+    {
+        /// <summary>
+        /// All content comes from markup, and there is no other setup.
+        /// </summary>
+        public ZalneTiaTitleControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
