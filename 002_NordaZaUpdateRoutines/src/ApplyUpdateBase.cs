@@ -127,9 +127,9 @@ namespace NordaZa.UpdateRoutines {
             catch (Exception) {
                 // If directory rename wasn't possible, copy all files to the new directory
                 try {
-                    // The fallback copy goes into newName, which may be partly created; it fails
+                    // The fallback copy goes into newName, created here if it is missing; it fails
                     // if a file already exists there.
-                    DeepCopy(new DirectoryInfo(oldName), new DirectoryInfo(newName));
+                    DeepCopy(new DirectoryInfo(oldName), Directory.CreateDirectory(newName));
                 }
                 catch (Exception) {
                     // Directory.Delete without recursion only removes newName if the copy left it

@@ -1,0 +1,9 @@
+// Stand-in for the vendor's common library: the settings every application stores as JSON.
+namespace AlbeLix.Models
+{
+    public class BaseSettings
+    {
+        /// <summary>The name of the user's language, e.g. "English".</summary>
+        public string Language { get; set; }
+    }
+}
