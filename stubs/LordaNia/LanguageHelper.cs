@@ -23,6 +23,11 @@ namespace LordaNia
         public static LanguageHelper Instance { get; } = new LanguageHelper();
 
         /// <summary>
+        /// The loaded language, with the first of its files.
+        /// </summary>
+        public Language SelectedLanguage { get; private set; } = new Language { LanguageName = DefaultLanguage };
+
+        /// <summary>
         /// Registers the program's own folder, Assets/Languages beside it, and loads the language.
         /// </summary>
         public Task Init(string language)
@@ -61,6 +66,7 @@ namespace LordaNia
         private void Load(string language)
         {
             var translations = new Dictionary<string, Dictionary<string, string>>();
+            var selected = new Language { LanguageName = language };
             string[] folders;
             lock (_sync)
                 folders = new List<string>(_folders.Values).ToArray();
@@ -69,6 +75,7 @@ namespace LordaNia
                 var file = Path.Combine(folder, language + ".json");
                 if (!File.Exists(file))
                     continue;
+                selected.FilePath = selected.FilePath ?? file;
                 var groups = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(file));
                 foreach (var group in groups)
                 {
@@ -79,7 +86,10 @@ namespace LordaNia
                 }
             }
             lock (_sync)
+            {
                 _translations = translations;
+                SelectedLanguage = selected;
+            }
         }
     }
 }

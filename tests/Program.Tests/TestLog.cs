@@ -6,7 +6,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// Reads the log that AbLog.Log writes, from a mark taken before the step under test.
+    /// Reads the log that AbLog.Log (or another log file) writes, from a mark taken before the step under test.
     /// </summary>
     internal static class TestLog
     {
@@ -16,13 +16,23 @@ namespace Program.Tests
             return File.Exists(path) ? new FileInfo(path).Length : 0;
         }
 
-        public static string Since(long mark)
+        public static string Since(long mark, string path = null)
         {
-            using (var stream = new FileStream(AbLog.Log.Logger.Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var stream = new FileStream(path ?? AbLog.Log.Logger.Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 stream.Position = mark;
                 return new StreamReader(stream).ReadToEnd();
             }
+        }
+
+        /// <summary>
+        /// Waits up to ten seconds for the condition, which work on another thread makes true.
+        /// </summary>
+        public static bool WaitFor(System.Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                System.Threading.Thread.Sleep(100);
+            return condition();
         }
     }
 }

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
-using AbCommons.Helper;
-using AbCommons.Models;
+using AlbeLix.Helper;
+using AlbeLix.Models;
 using AbLog.Interfaces;
 
 namespace MinoDor.Helper

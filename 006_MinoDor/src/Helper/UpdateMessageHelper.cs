@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using AbCommons.Helper;
+using AlbeLix.Helper;
 using AbLog.Interfaces;
 
 namespace MinoDor.Helper

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Threading;
 using DradeRia.Interfaces;
 using DradeRiaDefault;
-using CytaLin.Interfaces;
+using ICytaLin = AbLog.Interfaces.IAbLog;
 
 namespace MinoDor.Model
 {

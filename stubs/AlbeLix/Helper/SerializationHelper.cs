@@ -10,5 +10,11 @@ namespace AlbeLix.Helper
         {
             return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
         }
+
+        public static void JsonSerializeToFile(object value, string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            File.WriteAllText(path, JsonConvert.SerializeObject(value, Formatting.Indented));
+        }
     }
 }

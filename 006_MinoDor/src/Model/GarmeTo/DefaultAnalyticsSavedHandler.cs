@@ -31,7 +31,7 @@ namespace MinoDor.Model.GarmeTo
         /// </summary>
         public override void ExecuteInternal()
         {
-
+            Logger?.Debug("Analytics have been saved");
         }
     }
 }

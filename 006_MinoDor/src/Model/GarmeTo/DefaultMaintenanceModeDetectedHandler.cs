@@ -31,6 +31,7 @@ namespace MinoDor.Model.GarmeTo
         /// </summary>
         public override void ExecuteInternal()
         {
+            Logger?.Info("API is in maintenance mode");
         }
     }
 }

@@ -22,7 +22,7 @@ namespace MinoDor.ViewModel.ViewModels.Settings
     {
         private readonly BaseSettings _settings;
         private readonly AppInformation _appInfo;
-        private readonly CytaLin.Interfaces.ICytaLin _logger;
+        private readonly AbLog.Interfaces.IAbLog _logger;
 
         private readonly LanguageViewModel _languageViewModel;
         private RelayCommand _openTranslatorCommand;
@@ -41,7 +41,7 @@ namespace MinoDor.ViewModel.ViewModels.Settings
         /// <param name="appInfo"></param>
         /// <param name="settings"></param>
         /// <param name="logger"></param>
-        protected SettingsViewModelBase(AppInformation appInfo, BaseSettings settings, CytaLin.Interfaces.ICytaLin logger)
+        protected SettingsViewModelBase(AppInformation appInfo, BaseSettings settings, AbLog.Interfaces.IAbLog logger)
         {
             _settings = settings;
             _appInfo = appInfo;
