@@ -10,21 +10,19 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using AbLanguage;
-using AbLanguage.ViewModels;
+using LordaNia;
+using LordaNia.ViewModels;
 using NordaZa;
 using AbLog;
 using AbSystem.Model;
 using AbTaskScheduler;
 using AntiRansomware.Annotations;
 using AntiRansomware.Model;
-using AntiRansomware.Model.DataTransferObjects;
 using AntiRansomware.View.Windows;
 using AntiRansomware.ViewModel.Commands;
 using AntiRansomware.ViewModel.ValueObjects;
 using KKCore;
 using KKCore.Model;
-using KKCore.Model.Api;
 using KKCore.ViewModel;
 using KKCore.ViewModel.Commands;
 using Monitor.ViewModel;
@@ -340,9 +338,9 @@ namespace AntiRansomware.ViewModel
 			{
 				// The watcher is started or stopped without awaiting the result.
 				if (Settings.WatchProcess)
-					AbCommons.Helper.DebugHelper.FireAndForget(MonitorViewModel.StartWatcher());
+					AlbeLix.Helper.DebugHelper.FireAndForget(MonitorViewModel.StartWatcher());
 				else
-					AbCommons.Helper.DebugHelper.FireAndForget(MonitorViewModel.StopWatcher());
+					AlbeLix.Helper.DebugHelper.FireAndForget(MonitorViewModel.StopWatcher());
 			}
 		}
 

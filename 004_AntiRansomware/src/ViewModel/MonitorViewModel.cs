@@ -6,16 +6,16 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using AbCommons.Helper;
+using AlbeLix.Helper;
 using AbLog;
 using AntiRansomware.Annotations;
 using AntiRansomware.Model;
-using AntiRansomware.Model.DataTransferObjects;
 using AntiRansomware.ViewModel.Commands;
 using AntiRansomware.ViewModel.ValueObjects;
 using Monitor;
 using Monitor.Model.DataTransferObjects;
 using Monitor.ViewModel;
+using Microsoft.Win32;
 using Newtonsoft.Json;
 
 namespace AntiRansomware.ViewModel
@@ -42,6 +42,7 @@ namespace AntiRansomware.ViewModel
 
 		public static void Dispose()
 		{
+			RemoveHoneyPots();
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
@@ -89,6 +90,7 @@ namespace AntiRansomware.ViewModel
 		static MonitorViewModel()
 		{
 			WatcherController = new WatcherController();
+			SystemEvents.SessionEnding += (sender, args) => WindowsShutsDown();
 		}
 
 		public static async Task<bool> StartWatcher()

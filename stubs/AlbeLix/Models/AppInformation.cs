@@ -8,5 +8,10 @@ namespace AlbeLix.Models
         public string Version { get; set; }
         public string Year { get; set; }
         public string BuildNumber { get; set; }
+        /// <summary>The name shown to the user.</summary>
+        public string Title { get; set; }
+        /// <summary>The launcher's id of the application.</summary>
+        public string AppId { get; set; }
+        public bool DebugMode { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using AbCommons;
 using AbLog;
 using AntiRansomware.ViewModel;
 

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Timers;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using AbCommons.Helper;
+using AlbeLix.Helper;
 using AbLog;
 using AntiRansomware.ViewModel;
 using WpfAnimatedGif;

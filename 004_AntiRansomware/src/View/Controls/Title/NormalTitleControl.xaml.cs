@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using AbCommons;
-using AbCommons.Helper;
+using AlbeLix.Helper;
 using AbLog;
 using AntiRansomware.ViewModel;
 

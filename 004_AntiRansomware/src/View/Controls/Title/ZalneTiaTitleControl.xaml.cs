@@ -1,8 +1,7 @@
 using System.Windows.Controls;
-using AbCommons;
 using AbLog;
 using AntiRansomware.ViewModel;
-using AbCommons.Helper;
+using AlbeLix.Helper;
 
 namespace AntiRansomware.View.Controls.Title
 {

@@ -1,0 +1,12 @@
+using System;
+
+namespace AntiRansomware.Annotations
+{
+    /// <summary>
+    /// Marks the method that raises PropertyChanged, for code analysis.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+    {
+    }
+}
