@@ -26,8 +26,6 @@ namespace Monitor
         /// <summary>The ransomware templates the monitors look for.</summary>
         public static List<GuardingTemplate> GuardingTemplate { get; } = new List<GuardingTemplate>();
 
-        public bool IsRunning { get; private set; }
-
         public static Api CreateProcessMonitorApi() => new Api("process monitor");
 
         /// <summary>A honeypot (bait files no user touches) in the folder.</summary>
@@ -49,13 +47,11 @@ namespace Monitor
 
         public void Start()
         {
-            IsRunning = true;
             Log.Info($"Monitor: {_description} started");
         }
 
         public Task<bool> Stop()
         {
-            IsRunning = false;
             Log.Info($"Monitor: {_description} stopped");
             return Task.FromResult(true);
         }
@@ -66,18 +62,14 @@ namespace Monitor
     /// </summary>
     public class WatcherController
     {
-        public bool IsRunning { get; private set; }
-
         public Task<bool> Start()
         {
-            IsRunning = true;
             Log.Info("Monitor: watcher started");
             return Task.FromResult(true);
         }
 
         public Task<bool> Stop()
         {
-            IsRunning = false;
             Log.Info("Monitor: watcher stopped");
             return Task.FromResult(true);
         }

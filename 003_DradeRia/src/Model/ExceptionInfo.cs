@@ -10,7 +10,6 @@ namespace DradeRia.Model
         #region Constructors
         public ExceptionInfo(Exception exception, string hash, string stackTrace)
         {
-            Exception = exception;
             Type = exception?.GetType().Name;
             Hash = hash;
             StackTrace = stackTrace;
@@ -18,7 +17,6 @@ namespace DradeRia.Model
         #endregion Constructors
 
         #region Properties
-        public Exception Exception { get; }
         public string Type { get; }
         public string Hash { get; }
         public string StackTrace { get; }
