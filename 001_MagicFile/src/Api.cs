@@ -12,7 +12,8 @@ namespace MagicFile
         private static readonly System.Diagnostics.Process Process;
 
         /// <summary>
-        /// One Process instance serves every call, and each call overwrites its Arguments.
+        /// One Process instance serves every call; each call sets its Arguments and runs it under
+        /// a lock, so lookups at the same time wait for each other.
         /// </summary>
         static Api()
         {
@@ -60,13 +61,17 @@ namespace MagicFile
             try
             {
 
-                // The path is quoted so that spaces inside it stay a single argument.
-                Process.StartInfo.Arguments = "\"" + path + "\"";
+                string resultStr;
+                lock (Process)
+                {
+                    // The path is quoted so that spaces inside it stay a single argument.
+                    Process.StartInfo.Arguments = "\"" + path + "\"";
 
-                Process.Start();
-                Process.WaitForExit();
-                error = Process.StandardError.ReadToEnd();
-                var resultStr = Process.StandardOutput.ReadToEnd();
+                    Process.Start();
+                    Process.WaitForExit();
+                    error = Process.StandardError.ReadToEnd();
+                    resultStr = Process.StandardOutput.ReadToEnd();
+                }
 
                 var parsingPath = resultStr.Split(';');
                 if (parsingPath.Length < 2)

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Program.Tests
@@ -20,6 +22,23 @@ namespace Program.Tests
             File.WriteAllText(path, "just some words\n");
 
             Assert.Equal("ASCII text", Describe(path));
+        }
+
+        [Fact]
+        public void LookupsRunningAtTheSameTimeEachDescribeTheirOwnFile()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var text = Path.Combine(dir, "text.txt");
+            var empty = Path.Combine(dir, "empty.txt");
+            File.WriteAllText(text, "just some words\n");
+            File.WriteAllText(empty, "");
+
+            var lookups = Enumerable.Range(0, 20)
+                .Select(i => MagicFile.Api.GetFileInformation(i % 2 == 0 ? text : empty, new CancellationTokenSource()));
+            var results = Task.WhenAll(lookups).Result;
+
+            for (var i = 0; i < results.Length; i++)
+                Assert.Equal(i % 2 == 0 ? "ASCII text" : "empty", results[i]);
         }
 
         [Fact]
