@@ -164,7 +164,7 @@ namespace AntiRansomware.ViewModel
 					ActivateTemplate(template.Id);
 			}
 
-			return true;
+			return Templates.Any(t => t.Template != null);
 		}
 
 		private void AddListener()

@@ -23,6 +23,7 @@ namespace AntiRansomware.ViewModel
         private const string APPDATAFOLDER = "AppData";
         private const string HFOLDER = "Honey";
         private ObservableCollection<FileSystemScanner.FileEntry> files;
+        private bool loading;
         /// <summary>
         /// Built at type initialization, which subscribes to MainViewModel's state machine, so
         /// MainViewModel.Instance must be usable by then.
@@ -47,9 +48,10 @@ namespace AntiRansomware.ViewModel
             {
                 try
                 {
-                    // Loads only while the list is empty, so a filled list is never refreshed.
+                    // Loads only while the list is empty and no scan runs, so a filled list is
+                    // never refreshed and a second entry does not list the files twice.
                     if (files != null)
-                        if (!files.Any())
+                        if (!files.Any() && !loading)
                             await firstLoadAsync();
                 }
                 catch (System.ArgumentNullException)
@@ -63,7 +65,9 @@ namespace AntiRansomware.ViewModel
         {
             // The drive scan runs off the calling thread. Items are added after the await, on the
             // caller's context.
+            loading = true;
             var task = await Task.Run(() => FillMFTList());
+            loading = false;
             foreach (var item in task)
             {
                 files.Add(item);

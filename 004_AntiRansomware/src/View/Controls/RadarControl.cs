@@ -64,10 +64,13 @@ namespace AntiRansomware.View.Controls
                 ViewHelper.ExecuteOnGuiThread(NextFrame);
             };
             Loaded += OnLoaded;
+            Unloaded += (sender, args) => MainViewModel.Instance.PropertyChanged -= InstanceOnPropertyChanged;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
+            // Removed first, so a control loaded again is subscribed once.
+            MainViewModel.Instance.PropertyChanged -= InstanceOnPropertyChanged;
             MainViewModel.Instance.PropertyChanged += InstanceOnPropertyChanged;
         }
 
