@@ -60,7 +60,7 @@ namespace Program.Tests
         [Fact]
         public void DownloadUpdateUnpacksTheZipAndRemovesItAndItsStateFile()
         {
-            using (var server = new LoopbackServer(new Dictionary<string, byte[]> { ["/update.zip"] = Zip("app.exe", "lib/") }))
+            using (var server = new LoopbackServer(new Dictionary<string, byte[]> { ["/update.zip"] = Zip("app.exe", "lib/", "bin/tool.dll") }))
             {
                 Respond(Event("DownloadUpdate", new { url = server.Url + "update.zip", version = "2.0" }));
 
@@ -68,6 +68,7 @@ namespace Program.Tests
             }
             Assert.Equal("content of app.exe", File.ReadAllText(Path.Combine(DownloadFolder, "app.exe")));
             Assert.True(Directory.Exists(Path.Combine(DownloadFolder, "lib")));
+            Assert.Equal("content of bin/tool.dll", File.ReadAllText(Path.Combine(DownloadFolder, "bin", "tool.dll")));
             Assert.False(File.Exists(Path.Combine(DownloadFolder, "setup.zip")));
             Assert.False(File.Exists(Path.Combine(DownloadFolder, "update.zip.xml")));
         }

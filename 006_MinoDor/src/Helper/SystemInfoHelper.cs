@@ -170,7 +170,7 @@ namespace MinoDor.Helper
                 File.Delete(resultPath);
             }
 
-            using (var p = Process.Start(new ProcessStartInfo(msInfoPath, $"/nfo {resultPath}")
+            using (var p = Process.Start(new ProcessStartInfo(msInfoPath, $"/nfo \"{resultPath}\"")
             {
                 WindowStyle = ProcessWindowStyle.Hidden,
                 CreateNoWindow = true,

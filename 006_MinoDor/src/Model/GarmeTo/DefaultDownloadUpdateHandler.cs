@@ -91,8 +91,8 @@ namespace MinoDor.Model.GarmeTo
                         break;
                     case DownloadState.Finished:
                         File.Delete(downloadStateFile);
-                        UnzipFile(sender.DownloadData);
-                        UpdateMessageHelper.ShowUpdateAvailable(_appName, null, Logger);
+                        if (UnzipFile(sender.DownloadData))
+                            UpdateMessageHelper.ShowUpdateAvailable(_appName, null, Logger);
                         Logger?.Info("Successfully downloaded file for " + _appName + " " + _version + ". File: " + sender.DownloadData?.DownloadLocation);
                         break;
                     case DownloadState.Stopped_FileNotReachable:
@@ -112,11 +112,11 @@ namespace MinoDor.Model.GarmeTo
         /// Unzips the file.
         /// </summary>
         /// <param name="itemData">The item data.</param>
-        private void UnzipFile(DownloadItemData itemData)
+        private bool UnzipFile(DownloadItemData itemData)
         {
             if (!itemData.FileName.EndsWith(".zip"))
             {
-                return;
+                return true;
             }
 
             CleanDownloadDirectory(itemData);
@@ -137,6 +137,7 @@ namespace MinoDor.Model.GarmeTo
                             }
                             else
                             {
+                                Directory.CreateDirectory(Path.GetDirectoryName(GetEntryPath(itemData.FileDirectory, name)));
                                 entry.ExtractToFile(GetEntryPath(itemData.FileDirectory, name));
                             }
                         }
@@ -152,6 +153,7 @@ namespace MinoDor.Model.GarmeTo
                 {
                     Logger?.Error("Invalid extraction of download: " + itemData.FileName);
                     CleanDownloadDirectory(itemData);
+                    success = false;
                 }
 
                 if (success)
@@ -166,7 +168,9 @@ namespace MinoDor.Model.GarmeTo
                     Logger.Error("Could not unzip " + itemData.FileDestination);
                     Logger.Error(ex);
                 }
+                success = false;
             }
+            return success;
         }
 
         /// <summary>

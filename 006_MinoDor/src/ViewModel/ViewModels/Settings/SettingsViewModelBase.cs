@@ -262,7 +262,7 @@ namespace MinoDor.ViewModel.ViewModels.Settings
                             else
                             {
                                 string language = ApplicationHelper.GetLanguageFolderPath(_appInfo);
-                                System.Diagnostics.Process.Start(ApplicationHelper.GetTranslatorPath(), language);
+                                System.Diagnostics.Process.Start(ApplicationHelper.GetTranslatorPath(), "\"" + language + "\"");
                             }
                         }
                     });
