@@ -38,9 +38,9 @@ namespace NordaZa.UpdateRoutines {
                 ApplyUpdateInternal();
             }
             catch (Exception) {
-                // A failure is not rethrown; ApplyUpdate returns normally after the revert, so
-                // callers cannot tell success from rollback.
+                // The failure is rethrown after the revert, so callers can tell it from success.
                 RevertUpdate();
+                throw;
             }
         }
 

@@ -47,11 +47,13 @@ namespace NordaZa.UpdateRoutines {
 
         protected override void RevertUpdateInternal() {
             // An existing but empty download folder means the download was already moved into
-            // ProgramFolder and the folder recreated, so a rename undoes that.
+            // ProgramFolder and the folder recreated, so the empty folder is removed and
+            // ProgramFolder is renamed back to it.
             if (Directory.Exists(Configuration.DownloadFolder) &&
                 Directory.GetFiles(Configuration.DownloadFolder).Count() == 0) {
-                RenameDirectoryWithOpenedAssemblies(Configuration.DownloadFolder,
-                    Configuration.ProgramFolder, Configuration.ProgramFolder);
+                Directory.Delete(Configuration.DownloadFolder);
+                RenameDirectoryWithOpenedAssemblies(Configuration.ProgramFolder,
+                    Configuration.DownloadFolder, Configuration.ProgramFolder);
             }
         }
     }

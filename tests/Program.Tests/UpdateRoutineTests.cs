@@ -51,6 +51,11 @@ namespace Program.Tests
             Assert.Equal("new", File.ReadAllText(_config.ExecutablePath));
             Assert.Equal("old", File.ReadAllText(Path.Combine(_config.BackupFolder, "app.exe")));
             Assert.Empty(Directory.GetFileSystemEntries(_config.DownloadFolder));
+
+            routine.RevertUpdate();
+            Assert.Equal("old", File.ReadAllText(_config.ExecutablePath));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(_config.DownloadFolder, "app.exe")));
+            Assert.False(Directory.Exists(_config.BackupFolder));
         }
 
         [Fact]
@@ -78,7 +83,7 @@ namespace Program.Tests
         public void FailedApplyIsRevertedToTheOldProgram()
         {
             Directory.Delete(_config.DownloadFolder, true);
-            Routine(new ExtractedApplyUpdate(), _config).ApplyUpdate();
+            Assert.Throws<DirectoryNotFoundException>(() => Routine(new ExtractedApplyUpdate(), _config).ApplyUpdate());
 
             Assert.Equal("old", File.ReadAllText(_config.ExecutablePath));
             Assert.False(Directory.Exists(_config.BackupFolder));
