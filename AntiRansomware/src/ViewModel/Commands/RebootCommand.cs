@@ -17,7 +17,7 @@ namespace AntiRansomware.ViewModel.Commands
         public const string Warning = "Warning";
 
         /// <summary>
-        /// The Windows service of 005_ShutdownService.
+        /// The Windows service that the ShutdownService project installs.
         /// </summary>
         private const string ShutdownServiceName = "ShutdownService";
 
