@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Threading;
 using DradeRia.Interfaces;
 using DradeRiaDefault;
-using ICytaLin = AbLog.Interfaces.IAbLog;
+using AbLog.Interfaces;
 
 namespace MinoDor.Model
 {
@@ -23,14 +23,14 @@ namespace MinoDor.Model
         /// <value>
         /// The logger.
         /// </value>
-        public ICytaLin Logger { get; set; }
+        public IAbLog Logger { get; set; }
 
         /// <summary>
         /// Constructor which will take the function action to open the bug reporter
         /// </summary>
         /// <param name="action"></param>
         /// <param name="logger"></param>
-        public DefaultExceptionHandler(ShowBugReporter action, ICytaLin logger = null)
+        public DefaultExceptionHandler(ShowBugReporter action, IAbLog logger = null)
         {
             _action = action;
             Logger = logger;

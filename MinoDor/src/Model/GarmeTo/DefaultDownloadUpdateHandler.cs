@@ -26,8 +26,7 @@ namespace MinoDor.Model.GarmeTo
         {
             JObject jsonO = Data.Data;
             string url = (string)jsonO["url"];
-            string version = (string)jsonO["version"];
-            _version = version;
+            _version = (string)jsonO["version"];
             _appName = Data.AppName;
             _downloadDirectory = Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Obrotia",

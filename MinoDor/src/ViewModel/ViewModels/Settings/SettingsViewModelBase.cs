@@ -176,16 +176,16 @@ namespace MinoDor.ViewModel.ViewModels.Settings
             string fileName = "SystemInformation.zip";
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), fileName);
 
-            Task<bool> tc = Helper.SystemInfoHelper.WriteSysInfoToFile(path, _appInfo, _logger, AdditionalLogFiles);
+            Task<bool> writeTask = Helper.SystemInfoHelper.WriteSysInfoToFile(path, _appInfo, _logger, AdditionalLogFiles);
             CollectSystemInformationInfo = (Application.Current.TryFindResource("MinoDor.SupportSettings.SystemInfoCollection") as string) + " ...";
 
-            if (await tc)
+            if (await writeTask)
             {
                 //File sucessfully created
-                string temp = Application.Current.TryFindResource("MinoDor.SupportSettings.SystemInfoCollectionSucces") as string;
-                if (!string.IsNullOrEmpty(temp))
+                string successText = Application.Current.TryFindResource("MinoDor.SupportSettings.SystemInfoCollectionSucces") as string;
+                if (!string.IsNullOrEmpty(successText))
                 {
-                    CollectSystemInformationInfo = string.Format(temp, fileName);
+                    CollectSystemInformationInfo = string.Format(successText, fileName);
                 }
                 else
                 {
@@ -208,13 +208,13 @@ namespace MinoDor.ViewModel.ViewModels.Settings
                 }
 
                 //User has to take log files instead
-                string temp1 = Application.Current.TryFindResource("MinoDor.SupportSettings.SystemInfoCollectionError") as string;
-                if (!string.IsNullOrEmpty(temp1))
+                string errorText = Application.Current.TryFindResource("MinoDor.SupportSettings.SystemInfoCollectionError") as string;
+                if (!string.IsNullOrEmpty(errorText))
                 {
-                    string tmp = ApplicationHelper.GetApplicationLocalAppDataPath(_appInfo);
-                    if (!string.IsNullOrEmpty(tmp) && Directory.Exists(tmp) && Directory.GetFiles(tmp, "*.log").Length != 0)
+                    string logFolder = ApplicationHelper.GetApplicationLocalAppDataPath(_appInfo);
+                    if (!string.IsNullOrEmpty(logFolder) && Directory.Exists(logFolder) && Directory.GetFiles(logFolder, "*.log").Length != 0)
                     {
-                        CollectSystemInformationInfo = string.Format(temp1, tmp);
+                        CollectSystemInformationInfo = string.Format(errorText, logFolder);
                     }
                     else
                     {
@@ -229,9 +229,9 @@ namespace MinoDor.ViewModel.ViewModels.Settings
 
             await Task.Factory.StartNew(() =>
             {
-                string tempString = CollectSystemInformationInfo;
+                string shownInfo = CollectSystemInformationInfo;
                 Thread.Sleep(20000);
-                if (CollectSystemInformationInfo == tempString)
+                if (CollectSystemInformationInfo == shownInfo)
                 {
                     CollectSystemInformationInfo = null;
                 }
