@@ -302,7 +302,7 @@ namespace AntiRansomware.ViewModel
 			if (Settings.StartWithWindows)
 			{
 				if (!string.IsNullOrWhiteSpace(value))
-					RunAppHelper.AtUserLogon(AppInformation, AppInformation.Title, $"{AppInformation.Title}", value,
+					RunAppHelper.AtUserLogon(AppInformation, AppInformation.Title, AppInformation.Title, value,
 						AbstractApplication.SilentParameter);
 				else
 					Log.Error($"Could not schedule a start with windows, this is the path: {value}");
@@ -347,7 +347,7 @@ namespace AntiRansomware.ViewModel
 		private static void ActivateMonitors(IEnumerable<FolderVo> source, IEnumerable<FolderVo> sink)
 		{
 			var src = source as FolderVo[] ?? source.ToArray();
-			var dst = source as FolderVo[] ?? sink.ToArray();
+			var dst = sink as FolderVo[] ?? sink.ToArray();
 			var command = new StartScanCommand();
 			foreach (var testFolder in dst)
 			{
@@ -364,7 +364,7 @@ namespace AntiRansomware.ViewModel
 		public async Task<bool> Finalise()
 		{
 			if (MonitorViewModel != null)
-				await MonitorViewModel?.Stop();
+				await MonitorViewModel.Stop();
 			else
 				await MonitorViewModel.StopWatcher();
 

@@ -170,10 +170,10 @@ namespace AntiRansomware.ViewModel
 		private void AddListener()
 		{
 			foreach (var usedTemplate in Templates)
-				usedTemplate.PropertyChanged += UsedTemplateseOnPropertyChanged;
+				usedTemplate.PropertyChanged += UsedTemplatesOnPropertyChanged;
 		}
 
-		private void UsedTemplateseOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
+		private void UsedTemplatesOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
 		{
 			if (propertyChangedEventArgs.PropertyName != nameof(UsedTemplates.IsUsed))
 				return;
@@ -392,13 +392,11 @@ namespace AntiRansomware.ViewModel
 		{
 			try
 			{
-				var template = JsonConvert.DeserializeObject<GuardingTemplate>(File.ReadAllText(path));
-
-				return template;
+				return JsonConvert.DeserializeObject<GuardingTemplate>(File.ReadAllText(path));
 			}
 			catch (Exception e)
 			{
-				Log.Error($"{nameof(MonitorViewModel)}: GetTemplate - ", e);
+				Log.Error($"{nameof(MonitorViewModel)}: {nameof(ReadTemplateFile)} - ", e);
 				return null;
 			}
 		}

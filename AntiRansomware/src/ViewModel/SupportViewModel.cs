@@ -66,9 +66,9 @@ namespace AntiRansomware.ViewModel
             // The drive scan runs off the calling thread. Items are added after the await, on the
             // caller's context.
             loading = true;
-            var task = await Task.Run(() => FillMFTList());
+            var changedFiles = await Task.Run(() => FillMFTList());
             loading = false;
-            foreach (var item in task)
+            foreach (var item in changedFiles)
             {
                 files.Add(item);
             }
@@ -79,7 +79,7 @@ namespace AntiRansomware.ViewModel
 
         private List<FileSystemScanner.FileEntry> FillMFTList()
         {
-            var fiels = new List<FileSystemScanner.FileEntry>();
+            var changedFiles = new List<FileSystemScanner.FileEntry>();
             using (var driveScanner = new DriveScanner())
             {
 
@@ -103,7 +103,7 @@ namespace AntiRansomware.ViewModel
                             && (item.FullPath.IndexOf(ARW2FOLDER, System.StringComparison.InvariantCultureIgnoreCase) == -1)
                             && (System.DateTime.Compare(dt.ToUniversalTime(), item.ModificationTime) < 0))
                         {
-                            fiels.Add(item);
+                            changedFiles.Add(item);
                             Log.Info(item.FullPath);
                         }
 
@@ -114,7 +114,7 @@ namespace AntiRansomware.ViewModel
                     Log.Error("Datetime null");
                 }
             }
-            return fiels;
+            return changedFiles;
         }
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
