@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using DradeRia.Model;
 using DradeRia.Model.BugReports;
-using Exception = System.Exception;
 
 namespace DradeRia.Helper
 {
@@ -74,8 +73,7 @@ namespace DradeRia.Helper
             var inner = GetStackTrace(exception.InnerException);
             if (!string.IsNullOrWhiteSpace(inner)) stackTrace += Environment.NewLine + inner;
             var hash = GenerateHashCode(stackTrace);
-            var result = new ExceptionInfo(exception, hash, stackTrace);
-            return result;
+            return new ExceptionInfo(exception, hash, stackTrace);
         }
         #endregion Internal Methods
 
