@@ -75,8 +75,7 @@ namespace NordaZa.UpdateRoutines {
         }
 
         protected string CreateTempDirectory() {
-            string tempPath;
-            tempPath = GetTempDirectory();
+            string tempPath = GetTempDirectory();
             Directory.CreateDirectory(tempPath);
             return tempPath;
         }
