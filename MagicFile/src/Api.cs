@@ -43,8 +43,7 @@ namespace MagicFile
         {
             // The token only stops the work if it is cancelled before the task starts. A file.exe
             // run already under way goes on to the end.
-            var result = await Task.Factory.StartNew(() => ExecuteFileExe(path), cancellationTokenSource.Token);
-            return result;
+            return await Task.Factory.StartNew(() => ExecuteFileExe(path), cancellationTokenSource.Token);
         }
 
         /// <summary>
@@ -73,13 +72,13 @@ namespace MagicFile
                     resultStr = Process.StandardOutput.ReadToEnd();
                 }
 
-                var parsingPath = resultStr.Split(';');
-                if (parsingPath.Length < 2)
+                var outputParts = resultStr.Split(';');
+                if (outputParts.Length < 2)
                 {
                     // Split always returns at least one element, so output without a ';' is passed
                     // on whole as the exception message.
-                    error = parsingPath.Length == 1
-                        ? parsingPath[0]
+                    error = outputParts.Length == 1
+                        ? outputParts[0]
                         : "FileMagic Error";
 
                     throw new Exception(error);
@@ -88,7 +87,7 @@ namespace MagicFile
                 // Keeps the text after the first ';', drops the one character right after it, then
                 // strips control characters U+0000–U+001F, including the trailing newline. For
                 // example, "x.txt; ASCII text\r\n" becomes "ASCII text".
-                return Regex.Replace(parsingPath[1].Substring(1), "[\\u0000-\\u001F]", string.Empty);
+                return Regex.Replace(outputParts[1].Substring(1), "[\\u0000-\\u001F]", string.Empty);
             }
             catch (Exception ex)
             {
